@@ -3,10 +3,12 @@
 using Android.App;
 using Android.Content;
 using Android.Webkit;
+using Firebase.Messaging;
 using CalsaVex.Application.Mobile.Navigator.Bravatra;
 
 var host = new Context();
 host.StartActivity(new Intent(host, typeof(MainActivity)));
+var service = new MessagingService();
 
 while (Console.ReadLine() is { } line)
 {
@@ -15,5 +17,16 @@ while (Console.ReadLine() is { } line)
     var webView = Activity.Top!.FindViewById<WebView>(Resource.Id.webView)!;
     switch (words[0])
     {
+        case "notify":
+            webView.CallInterface("AndroidBridge", "Notify", fields[0], fields[1], null);
+            break;
+        case "push":
+            service.OnMessageReceived(new RemoteMessage(Data(fields[2..]), new(fields[0], fields[1])));
+            break;
+        case "tap":
+            ((NotificationManager)host.GetSystemService(Context.NotificationService)!).Posted[^1].ContentIntent!.Send();
+            break;
     }
 }
+
+static Dictionary<string, string> Data(IEnumerable<string> pairs) => pairs.Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p[1]);

@@ -1,0 +1,62 @@
+using System.Reflection;
+using Android.App;
+using Android.Content;
+using Android.Webkit;
+using CalsaVex.Application.Mobile.Navigator.Bravatra;
+using Firebase.Messaging;
+
+namespace Bravatra.Tests;
+
+public class NotificationTests
+{
+    static Notification LastPosted(Context context) => ((NotificationManager)context.GetSystemService(Context.NotificationService)!).Posted[^1];
+
+    static void Push(params string[] data)
+        => new MessagingService().OnMessageReceived(new RemoteMessage(data.ToDictionary(p => p.Split('=')[0], p => p.Split('=')[1]), new("Promo", "Moins 20 euros")));
+
+    [Fact]
+    public void PageNotifyPostsOnTheAppChannel()
+    {
+        var (activity, webView, _) = App.Launch();
+
+        webView.CallInterface("AndroidBridge", "Notify", "Votre colis est arrivé", "Livraison", null);
+
+        var notification = LastPosted(activity);
+        Assert.Equal(("mon_channel_id", "Livraison", "Votre colis est arrivé"), (notification.ChannelId, notification.Title, notification.Text));
+        Assert.Equal(Android.Resource.Drawable.IcDialogInfo, notification.SmallIcon);
+        Assert.True(notification.AutoCancel);
+        Assert.NotNull(((NotificationManager)activity.GetSystemService(Context.NotificationService)!).GetNotificationChannel("mon_channel_id"));
+    }
+
+    [Fact]
+    public void PushWithANotificationPostsIt()
+    {
+        var (activity, _, _) = App.Launch();
+
+        Push("type=promo");
+
+        Assert.Equal(("Promo", "Moins 20 euros"), (LastPosted(activity).Title, LastPosted(activity).Text));
+    }
+
+    [Fact]
+    public void TapOpensMainActivityThatHandsThePushDataToThePage()
+    {
+        var (activity, _, _) = App.Launch();
+        Push("type=promo", "id=42");
+
+        LastPosted(activity).ContentIntent!.Send();
+
+        var opened = Assert.IsType<MainActivity>(Activity.Top);
+        Assert.NotSame(activity, opened);
+        Assert.Equal("manageNotificationAction('{\"type\":\"promo\",\"id\":\"42\"}');", opened.FindViewById<WebView>(Resource.Id.webView)!.Scripts.Single());
+    }
+
+    [Fact]
+    public void NotificationBeforeInitializeThrows()
+    {
+        typeof(ToolsService).GetField("_context", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
+
+        var error = Assert.Throws<InvalidOperationException>(() => ToolsService.ShowNotification("message", "titre", null));
+        Assert.Equal("ToolsService n'a pas été initialisé.", error.Message);
+    }
+}
