@@ -23,6 +23,15 @@ while (Console.ReadLine() is { } line)
         case "push":
             service.OnMessageReceived(new RemoteMessage(Data(fields[2..]), new(fields[0], fields[1])));
             break;
+        case "token":
+            webView.CallInterface("AndroidBridge", "RequestFCMToken");
+            break;
+        case "data":
+            service.OnMessageReceived(new RemoteMessage(Data(fields)));
+            break;
+        case "newtoken":
+            service.OnNewToken(words[1]);
+            break;
         case "tap":
             ((NotificationManager)host.GetSystemService(Context.NotificationService)!).Posted[^1].ContentIntent!.Send();
             break;
