@@ -35,6 +35,12 @@ while (Console.ReadLine() is { } line)
         case "tap":
             ((NotificationManager)host.GetSystemService(Context.NotificationService)!).Posted[^1].ContentIntent!.Send();
             break;
+        case "open":
+            webView.Navigate(words[1]);
+            break;
+        case "fail":
+            webView.Client!.OnReceivedError(webView, new WebResourceRequest(webView.Url!), new WebResourceError(words[1]));
+            break;
     }
 }
 

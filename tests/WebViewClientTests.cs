@@ -1,0 +1,33 @@
+using Android.Webkit;
+
+namespace Bravatra.Tests;
+
+public class WebViewClientTests
+{
+    [Fact]
+    public void OnlyALoginsPageGetsTheFillScript()
+    {
+        var (_, webView, _) = App.Launch();
+
+        webView.Navigate("https://portal.example/news");
+        Assert.Empty(webView.Scripts);
+
+        webView.Navigate("https://portal.example/logins");
+        var script = Assert.Single(webView.Scripts);
+        Assert.Contains("userField.value = 'utilisateur'", script);
+        Assert.Contains("passField.value = 'motdepasse'", script);
+    }
+
+    [Fact]
+    public void NavigationsAreLoggedAndLoadErrorsShowTheToast()
+    {
+        var (_, webView, output) = App.Launch();
+
+        webView.Navigate("https://portal.example/news");
+        webView.Client!.OnReceivedError(webView, new WebResourceRequest(webView.Url!), new WebResourceError("net::ERR_NAME_NOT_RESOLVED"));
+
+        Assert.Equal("https://portal.example/news", webView.Url);
+        Assert.Contains("I/WebViewDebug: URL chargée: https://portal.example/news", output.ToString());
+        Assert.Contains("toast: Erreur WebView: net::ERR_NAME_NOT_RESOLVED", output.ToString());
+    }
+}
