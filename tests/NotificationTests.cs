@@ -9,7 +9,7 @@ namespace Bravatra.Tests;
 
 public class NotificationTests
 {
-    static Notification LastPosted(Context context) => ((NotificationManager)context.GetSystemService(Context.NotificationService)!).Posted[^1];
+    static NotificationManager Manager(Context context) => (NotificationManager)context.GetSystemService(Context.NotificationService)!;
 
     static void Push(params string[] data)
         => new MessagingService().OnMessageReceived(new RemoteMessage(data.ToDictionary(p => p.Split('=')[0], p => p.Split('=')[1]), new("Promo", "Moins 20 euros")));
@@ -21,11 +21,11 @@ public class NotificationTests
 
         webView.CallInterface("AndroidBridge", "Notify", "Votre colis est arrivé", "Livraison", null);
 
-        var notification = LastPosted(activity);
+        var notification = Manager(activity).Posted[^1];
         Assert.Equal(("mon_channel_id", "Livraison", "Votre colis est arrivé"), (notification.ChannelId, notification.Title, notification.Text));
         Assert.Equal(Android.Resource.Drawable.IcDialogInfo, notification.SmallIcon);
         Assert.True(notification.AutoCancel);
-        Assert.NotNull(((NotificationManager)activity.GetSystemService(Context.NotificationService)!).GetNotificationChannel("mon_channel_id"));
+        Assert.NotNull(Manager(activity).GetNotificationChannel("mon_channel_id"));
     }
 
     [Fact]
@@ -35,7 +35,8 @@ public class NotificationTests
 
         Push("type=promo");
 
-        Assert.Equal(("Promo", "Moins 20 euros"), (LastPosted(activity).Title, LastPosted(activity).Text));
+        var notification = Manager(activity).Posted[^1];
+        Assert.Equal(("Promo", "Moins 20 euros"), (notification.Title, notification.Text));
     }
 
     [Fact]
@@ -44,7 +45,7 @@ public class NotificationTests
         var (activity, _, _) = App.Launch();
         Push("type=promo", "id=42");
 
-        LastPosted(activity).ContentIntent!.Send();
+        Manager(activity).Posted[^1].ContentIntent!.Send();
 
         var opened = Assert.IsType<MainActivity>(Activity.Top);
         Assert.NotSame(activity, opened);
