@@ -49,6 +49,12 @@ namespace Android.App
         // Un lancement, ou un tap avec NewTask|ClearTop sur une activité standard : une nouvelle instance
         internal static void Launch(Intent intent)
         {
+            // Sans activité nommée, ACTION_VIEW : le système remet l'adresse au navigateur
+            if (intent.Component is null)
+            {
+                Console.WriteLine("browser opens " + intent.Data);
+                return;
+            }
             Console.WriteLine("start " + intent.Component.Name);
             Top = (Activity)Activator.CreateInstance(intent.Component)!;
             Top.Intent = intent;
@@ -162,11 +168,19 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags { ClearTop = 0x04000000, NewTask = 0x10000000 }
 
-    public class Intent(Context? context, Type type)
+    public class Intent(Context? context, Type? type, Uri? data = null)
     {
+        public const string ActionView = "android.intent.action.VIEW";
+
         readonly Dictionary<string, Bundle> extras = new();
 
-        public Type Component => type;
+        public Intent(string action, Uri? uri) : this(null, null, uri)
+        {
+        }
+
+        public Type? Component => type;
+
+        public Uri? Data => data;
 
         public Intent SetFlags(ActivityFlags flags) => this;
 

@@ -19,15 +19,17 @@ public class WebViewClientTests
     }
 
     [Fact]
-    public void NavigationsAreLoggedAndLoadErrorsShowTheToast()
+    public void NavigationsAreLoggedForeignLinksOpenInTheBrowserAndLoadErrorsShowTheToast()
     {
         var (_, webView, output) = App.Launch();
 
         webView.Navigate("https://portal.example/news");
+        webView.Navigate("https://foreign.example/");
         webView.Client!.OnReceivedError(webView, new WebResourceRequest(webView.Url!), new WebResourceError("net::ERR_NAME_NOT_RESOLVED"));
 
         Assert.Equal("https://portal.example/news", webView.Url);
         Assert.Contains("I/WebViewDebug: URL chargée: https://portal.example/news", output.ToString());
         Assert.Contains("toast: Erreur WebView: net::ERR_NAME_NOT_RESOLVED", output.ToString());
+        Assert.Contains("browser opens https://foreign.example/", output.ToString());
     }
 }

@@ -170,6 +170,13 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
                 var url = request?.Url?.ToString() ?? string.Empty;
                 Log.Info("WebViewDebug", "URL chargée: " + url);
 
+                // Un lien hors du portail s'ouvre dans le navigateur : la page étrangère n'atteint pas AndroidBridge
+                if (request?.Url is { } uri && uri.Host != "portal.example")
+                {
+                    _activity.StartActivity(new Intent(Intent.ActionView, uri));
+                    return true;
+                }
+
                 return base.ShouldOverrideUrlLoading(view, request);
             }
 
