@@ -72,7 +72,7 @@ namespace Android.App
         // Lit Resources/layout/<nom>.xml : une vue par élément, son type par le nom de l'élément, son id par R
         public void SetContentView(int layoutResID)
         {
-            var name = R("Layout").GetFields().First(f => (int)f.GetValue(null)! == layoutResID).Name;
+            var name = ResourceName("Layout", layoutResID);
             foreach (var element in XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "layout", name + ".xml")).Descendants())
             {
                 var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(t => t.Name == element.Name.LocalName))!;
@@ -85,6 +85,15 @@ namespace Android.App
         }
 
         Type R(string kind) => GetType().Assembly.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant+" + kind)!;
+
+        string ResourceName(string kind, int id) => R(kind).GetFields().First(f => (int)f.GetValue(null)! == id).Name;
+
+        // Lit dans Resources/values/strings.xml la chaîne dont R donne l'id
+        public string GetString(int resId)
+        {
+            var name = ResourceName("String", resId);
+            return XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Resources", "values", "strings.xml")).Descendants("string").First(s => (string?)s.Attribute("name") == name).Value;
+        }
 
         public T? FindViewById<T>(int id) where T : View => views.OfType<T>().FirstOrDefault(v => v.Id == id);
 

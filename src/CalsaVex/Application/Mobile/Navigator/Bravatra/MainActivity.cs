@@ -198,8 +198,8 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
                 // Exemple : Si l’URL contient "logins", on remplit les champs
                 if (url is not null && url.Contains("logins"))
                 {
-                    string username = "utilisateur";
-                    string password = "motdepasse";
+                    string username = _activity.GetString(Resource.String.login_username);
+                    string password = _activity.GetString(Resource.String.login_password);
 
                     // Script JS pour remplir user/pass
                     string script = $@"
