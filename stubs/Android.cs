@@ -58,7 +58,22 @@ namespace Android.App
             Console.WriteLine("start " + intent.Component.Name);
             Top = (Activity)Activator.CreateInstance(intent.Component)!;
             Top.Intent = intent;
+            posted = new();
             Top.OnCreate(null);
+            var queue = posted;
+            posted = null;
+            queue.ForEach(action => action());
+        }
+
+        static List<Action>? posted;
+
+        // Le thread UI fait ce qu'on lui poste une fois rendu OnCreate, aussitôt hors de lui
+        internal static void Post(Action action)
+        {
+            if (posted is null)
+                action();
+            else
+                posted.Add(action);
         }
 
         protected virtual void OnCreate(Bundle? savedInstanceState)
@@ -196,6 +211,8 @@ namespace Android.Content
         public Intent PutExtra(string name, Bundle value) { extras[name] = value; return this; }
 
         public Bundle? GetBundleExtra(string name) => extras.GetValueOrDefault(name);
+
+        public void RemoveExtra(string name) => extras.Remove(name);
     }
 }
 

@@ -1,5 +1,6 @@
 // Stand-in d'Android.Webkit : une WebView sans réseau ni moteur JavaScript. Elle garde ses réglages, ses clients,
 // ses ponts et les scripts exécutés dans la page ; l'hôte joue la page à travers elle.
+using Android.App;
 using Android.Views;
 
 namespace Android.Webkit
@@ -82,6 +83,7 @@ namespace Android.Webkit
         public Dictionary<string, object> JavascriptInterfaces { get; } = new();
         public string? Url { get; private set; }
         public List<string> Scripts { get; } = new();
+        bool loading;
 
         public void SetWebViewClient(WebViewClient client) => Client = client;
 
@@ -99,16 +101,27 @@ namespace Android.Webkit
             Console.WriteLine("javascript interface: " + name);
         }
 
-        // Pas de réseau : la page est chargée aussitôt
+        // Pas de réseau : la page est chargée dès que le thread UI est libre
         public void LoadUrl(string url)
         {
             Url = url;
+            loading = true;
             Console.WriteLine("load " + url);
-            Client?.OnPageFinished(this, url);
+            Activity.Post(() =>
+            {
+                loading = false;
+                Client?.OnPageFinished(this, url);
+            });
         }
 
+        // Avant la fin du chargement, la page n'a pas encore ses fonctions : le script est perdu
         public void EvaluateJavascript(string script, object? resultCallback)
         {
+            if (loading)
+            {
+                Console.WriteLine("script lost, page still loading: " + script.Trim());
+                return;
+            }
             Scripts.Add(script);
             Console.WriteLine("page runs: " + script.Trim());
         }

@@ -40,7 +40,7 @@ public class NotificationTests
     }
 
     [Fact]
-    public void TapOpensMainActivityThatHandsThePushDataToThePage()
+    public void TapOpensMainActivityThatHandsThePushDataToTheLoadedPageOnce()
     {
         var (activity, _, _) = App.Launch();
         Push("type=promo", "id=42");
@@ -49,7 +49,9 @@ public class NotificationTests
 
         var opened = Assert.IsType<MainActivity>(Activity.Top);
         Assert.NotSame(activity, opened);
-        Assert.Equal("manageNotificationAction('{\"type\":\"promo\",\"id\":\"42\"}');", opened.FindViewById<WebView>(Resource.Id.webView)!.Scripts.Single());
+        var webView = opened.FindViewById<WebView>(Resource.Id.webView)!;
+        webView.Navigate("https://portal.example/news");
+        Assert.Equal("manageNotificationAction('{\"type\":\"promo\",\"id\":\"42\"}');", webView.Scripts.Single());
     }
 
     [Fact]

@@ -108,9 +108,6 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
                     Toast.MakeText(this, "Autofill non disponible sur cette version.", ToastLength.Short)?.Show();
                 }
             }
-
-            // Début du code permettant de gérer quand l'application apparait comme "closed" tout en étant en Background
-            HandleNotificationIntent(this.Intent);
         }
 
         protected override void OnNewIntent(Intent? intent)
@@ -212,6 +209,11 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
                     ";
                     view?.EvaluateJavascript(script, null);
                 }
+
+                // Début du code permettant de gérer quand l'application apparait comme "closed" tout en étant en Background :
+                // l'action de la notification qui a ouvert l'activité attend la page chargée, et n'est remise qu'une fois
+                (_activity as MainActivity)?.HandleNotificationIntent(_activity.Intent);
+                _activity.Intent?.RemoveExtra("notification_action");
             }
         }
 
