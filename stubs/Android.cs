@@ -234,12 +234,14 @@ namespace Android.OS
         public ICollection<string> KeySet() => values.Keys;
     }
 
+    public enum BuildVersionCodes { O = 26, R = 30, Tiramisu = 33, UpsideDownCake = 34 }
+
     public static class Build
     {
         public static class VERSION
         {
             // Android 14, sauf si un test le change
-            public static int SdkInt { get; set; } = 34;
+            public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.UpsideDownCake;
         }
     }
 }

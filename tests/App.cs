@@ -14,7 +14,7 @@ public static class App
     // Démarre MainActivity comme le lanceur d'Android, sur la version d'Android donnée, la console captée
     public static (MainActivity Activity, WebView WebView, StringWriter Output) Launch(int sdk = 34)
     {
-        Build.VERSION.SdkInt = sdk;
+        Build.VERSION.SdkInt = (BuildVersionCodes)sdk;
         var output = new StringWriter();
         Console.SetOut(output);
         var host = new Context();

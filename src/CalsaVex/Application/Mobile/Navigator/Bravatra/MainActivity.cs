@@ -34,7 +34,7 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
 
             if (this.Window?.DecorView != null)
             {
-                if ((int)Build.VERSION.SdkInt >= 30)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
                 {
                     // À utiliser sur Android 11 (API 30) et supérieur
                     var controller = this.Window.InsetsController;
@@ -97,7 +97,7 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
                 webView.LoadUrl("https://portal.example/");
 
                 // Activer explicitement l’autofill sur le WebView
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     var autofillManager = (Android.Views.Autofill.AutofillManager?)GetSystemService(Java.Lang.Class.FromType(typeof(Android.Views.Autofill.AutofillManager)));
                     autofillManager?.RequestAutofill(webView);
@@ -144,7 +144,7 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
 
         private void RequestNotificationPermission()
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 33)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
                 if (this.CheckSelfPermission("android.permission.POST_NOTIFICATIONS") != Android.Content.PM.Permission.Granted)
                 {

@@ -31,7 +31,7 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
                 throw new InvalidOperationException("NotificationManager is null.");
 
             // Création du canal si Android 8+
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var channel = notificationManager.GetNotificationChannel("mon_channel_id");
                 if (channel == null)
