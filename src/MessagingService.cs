@@ -29,7 +29,7 @@ public class MessagingService : FirebaseMessagingService
         var notification = message!.GetNotification();
         if (notification is not null)
         {
-            ToolsService.ShowNotification(notification?.Body ?? string.Empty, notification?.Title ?? string.Empty, data);
+            ToolsService.ShowNotification(notification.Body ?? string.Empty, notification.Title ?? string.Empty, data);
         }
         else if (data is not null)
         {
@@ -41,6 +41,6 @@ public class MessagingService : FirebaseMessagingService
     public override void OnNewToken(string token)
     {
         base.OnNewToken(token);
-        ToolsService.CallJsFunctionWithJson("updateAppSubscriptionOnServer", new { token = token?.ToString() });
+        ToolsService.CallJsFunctionWithJson("updateAppSubscriptionOnServer", new { token });
     }
 }

@@ -151,8 +151,7 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
         {
             try
             {
-                var tokenTask = FirebaseMessaging.Instance.GetToken();
-                var token = await tokenTask.AsAsync<Java.Lang.String>();
+                var token = await FirebaseMessaging.Instance.GetToken().AsAsync<Java.Lang.String>();
 
                 // Envoyer le token à la WebView via JSON
                 CallJsFunctionWithJson(webView, "updateAppSubscriptionOnServer", new { token = token?.ToString() });
