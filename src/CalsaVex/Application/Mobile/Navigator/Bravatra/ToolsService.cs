@@ -44,7 +44,7 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
                 }
             }
 
-            // ✅ Ajoute le flag FLAG_IMMUTABLE
+            // Ajoute le flag FLAG_IMMUTABLE
             data ??= new Dictionary<string, string>();
             var bundle = new Bundle();
             foreach (var item in data) bundle.PutString(item.Key, item.Value);
@@ -55,12 +55,6 @@ namespace CalsaVex.Application.Mobile.Navigator.Bravatra
 
             PendingIntent pendingIntent = PendingIntent.GetActivity(_context, 0, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable)
                 ?? throw new InvalidOperationException("PendingIntent.GetActivity returned null.");
-
-            if (_context == null)
-                throw new InvalidOperationException("ToolsService n'a pas été initialisé.");
-
-            if (pendingIntent == null)
-                throw new InvalidOperationException("PendingIntent est null.");
 
             string safeTitle = title ?? string.Empty;
             string safeMessage = message ?? string.Empty;
